@@ -218,8 +218,8 @@ public class GridManager : Singleton<GridManager>
             // remove titan from list, swap Grid
             // eat titan
             Enemies.Remove(enemyObject);
-            Grid[playerObject.PosX,playerObject.PosY] = playerObject;
             Grid[enemyObject.PosX, enemyObject.PosY] = null;
+            Grid[playerObject.PosX,playerObject.PosY] = playerObject;
             // The player grows by the eaten enemy's size.
             playerObject.GrowAmount(enemyObject.Size);
             playerObject.Animator.SetTrigger("Eat");

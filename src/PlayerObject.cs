@@ -380,7 +380,7 @@ public class PlayerObject : TitanObject
 
         SendGameOverAnalytic(false);
         if (AudioManager.Instance != null)
-            AudioManager.Instance.PlayDeath();
+            AudioManager.Instance.PlayDeath(false);
     }
 
     /// <summary>
