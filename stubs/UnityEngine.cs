@@ -329,7 +329,7 @@ namespace UnityEngine
                 {
                     g.destroyed = true;
                     objects.Remove(g);
-                    foreach (var c in g.components)
+                    foreach (var c in g.components.ToList())
                         DestroyNow(c);
                 }
                 go.transform.SetParent(null);
