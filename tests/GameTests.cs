@@ -190,6 +190,7 @@ public class GameTests : IDisposable
         Press(KeyCode.D);
         Assert.Equal(30, Player.Points);
         Assert.Equal(6, Player.GrowthLevel);
+        Assert.Equal(17, Player.EnergyLevel);
 
         for (int move = 4; move <= 9; move++)
             Press(KeyCode.S);
@@ -303,6 +304,7 @@ public class GameTests : IDisposable
         Player.EnergyLevel = 18;
         Press(KeyCode.D);
         Assert.True(UI.PrayQTE.activeSelf);
+        Assert.True(Player.Animator.GetBool("Sit"));
 
         Input.Hold(KeyCode.F);
         Engine.Step();
@@ -316,7 +318,7 @@ public class GameTests : IDisposable
 
         Press(KeyCode.Space);
         Assert.True(rods[1] == null);
-        Assert.False(UI.PrayQTE.activeSelf);
+        Assert.False(UI.PrayQTE.activeSelf || Player.Animator.GetBool("Sit"));
         Assert.Contains(UnityEngine.Object.FindObjectsOfType<SpriteRenderer>(), r => r.name == "RodRemains(Clone)");
 
         rods[2].SetPosition(16, 13);
