@@ -236,14 +236,14 @@ namespace UnityEngine
         {
             Time.frameCount++;
             Time.time += Time.deltaTime;
-            foreach (var b in Live())
+            foreach (var b in behaviours.ToList())
                 if (!b.started && Runs(b))
                 {
                     b.started = true;
                     Send(b, "Start");
                 }
             foreach (var message in new[] { "Update", "LateUpdate" })
-                foreach (var b in Live())
+                foreach (var b in behaviours.ToList())
                     if (b.started && Runs(b))
                         Send(b, message);
             Input.EndFrame();
@@ -261,14 +261,13 @@ namespace UnityEngine
             pendingDestroys.Clear();
             Time.time = 0;
             Time.frameCount = 0;
+            // Twice, so that no key stays held, this frame or the last.
             Input.EndFrame();
             Input.EndFrame();
             AudioListener.volume = 1f;
             UnityEngine.Analytics.Analytics.Events.Clear();
             UnityEngine.SceneManagement.SceneManager.Reset();
         }
-
-        static List<MonoBehaviour> Live() { return behaviours.ToList(); }
 
         static bool Runs(MonoBehaviour b)
         {
