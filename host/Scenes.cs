@@ -59,7 +59,7 @@ public static class Scenes
         website.AddComponent<OnClickOpenURL>().URLToGoTo = WebsiteUrl;
     }
 
-    static void Game()
+    public static void Game()
     {
         new GameObject("Main Camera").AddComponent<Camera>();
 

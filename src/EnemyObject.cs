@@ -110,7 +110,7 @@ public class EnemyObject : TitanObject
                 break;
         }
         // if valid go forward
-        if (nextPosition.x == 26 || nextPosition.x == -1 || nextPosition.y == -1 || nextPosition.y == 26)
+        if (nextPosition.x == Singleton<GridManager>.Instance.MapDimension || nextPosition.x == -1 || nextPosition.y == -1 || nextPosition.y == Singleton<GridManager>.Instance.MapDimension)
         {
             // Off the board: choose again.
             SetNextDestination(attemptCounter + 1);

@@ -334,8 +334,17 @@ public class GameTests : IDisposable
     [Fact]
     public void TitansHuntStayApartBounceOffRodsAndEat()
     {
+        // On a board of 25, as the GridManager reads MapDimension when it wakes.
+        SceneManager.Register("Game", () => { Scenes.Game(); UnityEngine.Object.FindObjectsOfType<GridManager>().Single().MapDimension = 25; });
         StartGame(titansAwake: true);
+        Player.SetPosition(13, 13, false);
         var small = Titan(1);
+        for (int act = 0; act < 6; act++)
+        {
+            Place(small, 24, 24);
+            UntilActed(small);
+        }
+        Assert.DoesNotContain("Exception", Log);
         Place(Titan(2), 1, 0);
         Place(Titan(3), 0, 1);
         Place(small, 0, 0);
@@ -351,7 +360,7 @@ public class GameTests : IDisposable
         Assert.Equal(15, Titan(2).PosX);
         Assert.Equal(15f, Titan(2).transform.position.x);
         Assert.False(rod.IsHandling);
-        Place(Titan(2), 25, 25);
+        Place(Titan(2), 24, 24);
 
         var villager = Food<StaticObject>(StaticObject.ObjectType.Villagers);
         villager.SetPosition(13, 14);
@@ -359,7 +368,7 @@ public class GameTests : IDisposable
         UntilActed(Titan(3));
         Assert.Equal(14, Titan(3).PosY);
         Assert.False(villager.Visuals.activeSelf);
-        Place(Titan(3), 25, 0);
+        Place(Titan(3), 24, 0);
 
         small.SetPosition(12, 13, false);
         Place(Titan(4), 11, 13);
