@@ -344,7 +344,7 @@ public class PlayerObject : TitanObject
             UIManager.Instance.FillBarAnimator.SetBool("Flash", true);
         }
 
-        if (EnergyLevel <= 0)
+        if (EnergyLevel <= 0 && _energyGameOverCoroutine == null)
         {
             // A non-null handle also stops Update from reading further input.
             _energyGameOverCoroutine = Timing.RunCoroutine(GameOverEnergy());
