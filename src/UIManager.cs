@@ -91,6 +91,6 @@ public class UIManager : Singleton<UIManager>
 			
 			yield return Timing.WaitForOneFrame;
 		}
-		Destroy(bolt);
+		Destroy(bolt.gameObject);
 	}
 }
