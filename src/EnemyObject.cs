@@ -56,7 +56,7 @@ public class EnemyObject : TitanObject
                     {
                         if (PosY + y >= 0 && PosY + y < Singleton<GridManager>.Instance.MapDimension )
                         {
-                            if (PosX != 0 && PosY != 0)
+                            if (x != 0 || y != 0)
                                 if (Singleton<GridManager>.Instance.Grid[PosX + x, PosY + y] is PlayerObject )
                                 {
                                     // Straight offsets step directly toward the player; diagonal
@@ -71,7 +71,7 @@ public class EnemyObject : TitanObject
                                         Direction = MoveDirection.Up;
                                     else
                                     {
-                                        int dir = Random.Range(0, 1);
+                                        int dir = Random.Range(0, 2);
                                         if (x > 0 && y > 0)
                                             Direction = dir == 0 ? MoveDirection.Right : MoveDirection.Up;
                                         else if (x < 0 && y < 0)
