@@ -35,6 +35,11 @@ public class StaticObject : GridObject
         GridManager.Instance.PlayerInstance.OnPlayerMove += OnPlayerMove;
     }
 
+    void OnDestroy()
+    {
+        GridManager.Instance.PlayerInstance.OnPlayerMove -= OnPlayerMove;
+    }
+
     /// <summary>
     /// The respawn countdown only ticks while hidden, once per player move.
     /// </summary>

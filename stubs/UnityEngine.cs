@@ -182,7 +182,7 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Awake, Start, Update and LateUpdate are found by name on the type and its base types, whatever their access.
+    /// Awake, Start, Update, LateUpdate and OnDestroy are found by name on the type and its base types, whatever their access.
     /// </summary>
     public class MonoBehaviour : Behaviour
     {
@@ -335,6 +335,8 @@ namespace UnityEngine
             }
             else if (obj is Component component)
             {
+                if (component is MonoBehaviour awoken && awoken.awoken && !awoken.destroyed)
+                    Send(awoken, "OnDestroy");
                 component.destroyed = true;
                 if (!(component is Transform))
                     component.gameObject.components.Remove(component);
