@@ -47,17 +47,17 @@ public class EnemyObject : TitanObject
         }
         // Only creatures bigger than the player hunt. They scan the 5x5 square around themselves
         // and head for the player if it is there.
-        if (Size > Singleton<GridManager>.Instance.PlayerInstance.Size)
+        if (Size > GridManager.Instance.PlayerInstance.Size)
             for (var x = -2; x < 3; x++)
             {
                 // Columns and rows outside the board are skipped so Grid indexing stays in range.
-                if (PosX + x >= 0 && PosX + x < Singleton<GridManager>.Instance.MapDimension)
+                if (PosX + x >= 0 && PosX + x < GridManager.Instance.MapDimension)
                     for (int y = -2; y < 3; y++)
                     {
-                        if (PosY + y >= 0 && PosY + y < Singleton<GridManager>.Instance.MapDimension )
+                        if (PosY + y >= 0 && PosY + y < GridManager.Instance.MapDimension )
                         {
                             if (x != 0 || y != 0)
-                                if (Singleton<GridManager>.Instance.Grid[PosX + x, PosY + y] is PlayerObject )
+                                if (GridManager.Instance.Grid[PosX + x, PosY + y] is PlayerObject )
                                 {
                                     // Straight offsets step directly toward the player; diagonal
                                     // ones move along one axis toward it.
@@ -110,14 +110,14 @@ public class EnemyObject : TitanObject
                 break;
         }
         // if valid go forward
-        if (nextPosition.x == Singleton<GridManager>.Instance.MapDimension || nextPosition.x == -1 || nextPosition.y == -1 || nextPosition.y == Singleton<GridManager>.Instance.MapDimension)
+        if (nextPosition.x == GridManager.Instance.MapDimension || nextPosition.x == -1 || nextPosition.y == -1 || nextPosition.y == GridManager.Instance.MapDimension)
         {
             // Off the board: choose again.
             SetNextDestination(attemptCounter + 1);
             return;
         }
         GridObject nextThingToCheck;
-        nextThingToCheck = Singleton<GridManager>.Instance.Grid[(int)nextPosition.x, (int)nextPosition.y];
+        nextThingToCheck = GridManager.Instance.Grid[(int)nextPosition.x, (int)nextPosition.y];
         // if the next grid position is the player  and your size is less than the player
         if ((nextThingToCheck is PlayerObject && ((PlayerObject)nextThingToCheck).Size >= Size ))
         {

@@ -256,17 +256,17 @@ public class GridManager : Singleton<GridManager>
 			yield return Timing.WaitForOneFrame;
 		}
 		IsGameRunning = false;
-		Singleton<UIManager>.Instance.GameOverEaten.GetComponentInChildren<OnClickLoadScene>().PlayAnimation();
-		Singleton<UIManager>.Instance.Blocker.SetActive(true);
+		UIManager.Instance.GameOverEaten.GetComponentInChildren<OnClickLoadScene>().PlayAnimation();
+		UIManager.Instance.Blocker.SetActive(true);
 
-		var pointsToShow = Singleton<UIManager>.Instance.PointsText;
+		var pointsToShow = UIManager.Instance.PointsText;
 		foreach (Text textComponent in pointsToShow)
 		{
 			// Every points label shows the same score.
 			textComponent.text = PlayerInstance.PointsText;
 		}
         PlayerInstance.SendGameOverAnalytic(true);
-		Singleton<UIManager>.Instance.GameOverEaten.SetActive(true);
+		UIManager.Instance.GameOverEaten.SetActive(true);
         if (AudioManager.Instance != null)
             AudioManager.Instance.PlayDeath(true);
     }

@@ -48,8 +48,8 @@ public class MovableObject : GridObject
                 break;
         }
         // Steps off the board are dropped: the object stays put and Direction is unchanged.
-        if (nextDestination.x < 0 || nextDestination.x >= Singleton<GridManager>.Instance.MapDimension
-       || nextDestination.y < 0 || nextDestination.y >= Singleton<GridManager>.Instance.MapDimension)
+        if (nextDestination.x < 0 || nextDestination.x >= GridManager.Instance.MapDimension
+       || nextDestination.y < 0 || nextDestination.y >= GridManager.Instance.MapDimension)
             return;
 
         SetPosition((int)nextDestination.x, (int)nextDestination.y);
@@ -72,14 +72,14 @@ public class MovableObject : GridObject
         // The old cell is recorded first so a pushback can undo this move.
         PreviousPosition = new Vector2(PosX, PosY);
         // The target's occupant is captured before being overwritten so MoveSmoothly receives it.
-        var otherObject = Singleton<GridManager>.Instance.Grid[x, y];
+        var otherObject = GridManager.Instance.Grid[x, y];
 
         // Clears the old cell only if it still points to this object, so another occupant placed
         // there is kept.
-        Singleton<GridManager>.Instance.Grid[PosX, PosY] = Singleton<GridManager>.Instance.Grid[PosX, PosY] == this ? null : Singleton<GridManager>.Instance.Grid[PosX, PosY];
+        GridManager.Instance.Grid[PosX, PosY] = GridManager.Instance.Grid[PosX, PosY] == this ? null : GridManager.Instance.Grid[PosX, PosY];
         PosX = x;
         PosY = y;
-        Singleton<GridManager>.Instance.Grid[PosX, PosY] = this;
+        GridManager.Instance.Grid[PosX, PosY] = this;
 
         if (animate)
         {
