@@ -46,12 +46,12 @@ public class GridManager : Singleton<GridManager>
         {
             for (int x = 0; x < MapDimension; x++)
             {
-                GameObject toInstaniate = RedObject;
+                GameObject toInstantiate = RedObject;
                 // Cells whose x and y share parity are white, the rest red.
                 if (x % 2 == 0 && y % 2 == 0 || x % 2 == 1 && y % 2 == 1)//tiles' colour on checker board
-                    toInstaniate = WhiteObject;
+                    toInstantiate = WhiteObject;
                 // Tiles are placed at (y, x); on a square board this still covers every cell.
-                Instantiate(toInstaniate, new Vector3(y, x), Quaternion.identity, transform);
+                Instantiate(toInstantiate, new Vector3(y, x), Quaternion.identity, transform);
                 // About one cell in ten gets a decoration on top.
                 if (Random.Range(0, 10) < 1)
                     Instantiate(FluffTiles[Random.Range(0, FluffTiles.Length)], new Vector3(y, x), Quaternion.identity, transform);

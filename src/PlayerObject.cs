@@ -74,7 +74,7 @@ public class PlayerObject : TitanObject
     CoroutineHandle? _energyGameOverCoroutine;
 
     int _analyticsTotalMoves;
-    int _analyticsRodEnegryGain;
+    int _analyticsRodEnergyGain;
     int _analyticsVillagersEaten;
     int _analyticsCowsEaten;
     int _analyticsHorsesEaten;
@@ -288,10 +288,10 @@ public class PlayerObject : TitanObject
     /// <summary>
     /// The rod is kept so it can be broken when prayer finishes or is cancelled.
     /// </summary>
-    public void HandlePlayerOnRod(RodObject interectingWithRod)
+    public void HandlePlayerOnRod(RodObject interactingWithRod)
     {
         RodCoroutine = Timing.RunCoroutine(RodQuickTimeEvent());
-        _rodInteracting = interectingWithRod;
+        _rodInteracting = interactingWithRod;
     }
 
     IEnumerator<float> RodQuickTimeEvent()
@@ -309,7 +309,7 @@ public class PlayerObject : TitanObject
 
                 UIManager.Instance.SendSpark(transform.position);
 
-                _analyticsRodEnegryGain += 1;
+                _analyticsRodEnergyGain += 1;
                 IncreaseEnergy(1);
 
                 Points += 5;
@@ -394,7 +394,7 @@ public class PlayerObject : TitanObject
         AnalyticsManager.Instance.SendCustomEvent("GameOver", new Dictionary<string, object>
         {
             {"Points", _points},
-            {"RodEnergyGained", _analyticsRodEnegryGain},
+            {"RodEnergyGained", _analyticsRodEnergyGain},
             {"Moves", _analyticsTotalMoves},
             {"Eaten", eaten},
             {"PlayerSize", Size},
