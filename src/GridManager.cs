@@ -36,11 +36,11 @@ public class GridManager : Singleton<GridManager>
         // MapDimension is read once here; changing it later does not resize Grid.
         Grid = new GridObject[MapDimension, MapDimension];
         // The player starts in the middle cell, e.g. MapDimension 25 gives cell 12.
-        int value = Mathf.FloorToInt((float)MapDimension * 0.5f);
+        int middle = Mathf.FloorToInt(MapDimension * 0.5f);
 
-        PlayerInstance = Instantiate(PlayerObject, new Vector3(value, value), Quaternion.identity);
+        PlayerInstance = Instantiate(PlayerObject, new Vector3(middle, middle), Quaternion.identity);
         // animate false places it instantly and registers it in Grid.
-        PlayerInstance.SetPosition(value, value, false);
+        PlayerInstance.SetPosition(middle, middle, false);
 
         for (int y = 0; y < MapDimension; y++)
         {
@@ -59,30 +59,30 @@ public class GridManager : Singleton<GridManager>
         }
         // Border tiles sit at -1 and MapDimension, just outside the board, so they never occupy a
         // Grid cell.
-        SpriteRenderer corner = Instantiate(TopLeftCornerTile, new Vector3(-1, MapDimension, 0), Quaternion.identity, transform);
-        corner = Instantiate(TopRightCornerTile, new Vector3(MapDimension, MapDimension, 0), Quaternion.identity, transform);
-        corner = Instantiate(BottomLeftCornerTile, new Vector3(-1, -1, 0), Quaternion.identity, transform);
-        corner = Instantiate(BottomRightCornerTile, new Vector3(MapDimension, -1, 0), Quaternion.identity, transform);
+        Instantiate(TopLeftCornerTile, new Vector3(-1, MapDimension, 0), Quaternion.identity, transform);
+        Instantiate(TopRightCornerTile, new Vector3(MapDimension, MapDimension, 0), Quaternion.identity, transform);
+        Instantiate(BottomLeftCornerTile, new Vector3(-1, -1, 0), Quaternion.identity, transform);
+        Instantiate(BottomRightCornerTile, new Vector3(MapDimension, -1, 0), Quaternion.identity, transform);
 
         for (int i = 0; i < MapDimension; i++)
         {
-            corner = Instantiate(SideTile, new Vector3(-1, i, 0), Quaternion.identity, transform);
+            SpriteRenderer leftSide = Instantiate(SideTile, new Vector3(-1, i, 0), Quaternion.identity, transform);
             // The left side mirrors the side sprite; the top row below mirrors the bottom sprite
             // vertically.
-            corner.flipX = true;
+            leftSide.flipX = true;
         }
         for (int i = 0; i < MapDimension; i++)
         {
-            corner = Instantiate(SideTile, new Vector3(MapDimension, i, 0), Quaternion.identity, transform);
+            Instantiate(SideTile, new Vector3(MapDimension, i, 0), Quaternion.identity, transform);
         }
         for (int i = 0; i < MapDimension; i++)
         {
-            corner = Instantiate(BottomTile, new Vector3(i, -1, 0), Quaternion.identity, transform);
+            Instantiate(BottomTile, new Vector3(i, -1, 0), Quaternion.identity, transform);
         }
         for (int i = 0; i < MapDimension; i++)
         {
-            corner = Instantiate(BottomTile, new Vector3(i, MapDimension, 0), Quaternion.identity, transform);
-            corner.flipY = true;
+            SpriteRenderer topSide = Instantiate(BottomTile, new Vector3(i, MapDimension, 0), Quaternion.identity, transform);
+            topSide.flipY = true;
         }
     }
     /// <summary>
