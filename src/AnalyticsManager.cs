@@ -37,8 +37,8 @@ public class AnalyticsManager : Singleton<AnalyticsManager>
         // data may be null. Otherwise each key-value pair is joined onto its own line for the log.
         if (data != null)
         {
-            var stringArray = data.Aggregate(string.Empty, (current, dictElement) => current + string.Format("{0} - {1} \n", dictElement.Key, dictElement.Value));
-            Debug.LogFormat("AnalyticsManager.SendCustomEvent() - Success sending event: {0} - Data: {1}", eventName, stringArray);
+            var dataText = data.Aggregate(string.Empty, (current, dictElement) => current + string.Format("{0} - {1} \n", dictElement.Key, dictElement.Value));
+            Debug.LogFormat("AnalyticsManager.SendCustomEvent() - Success sending event: {0} - Data: {1}", eventName, dataText);
         }
         else
             Debug.LogFormat("AnalyticsManager.SendCustomEvent() - Success sending {0}.", eventName);
