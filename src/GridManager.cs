@@ -130,9 +130,9 @@ public class GridManager : Singleton<GridManager>
                 HandlePlayerToTitanCollision(player, (EnemyObject)collidingObject);
             if (collidingObject is StaticObject)// and also if its an staticObject
             {
-                if (((StaticObject)collidingObject) is RodObject)
+                if (collidingObject is RodObject)
                 {
-                    RodObject rodObject = ((StaticObject)collidingObject) as RodObject;
+                    RodObject rodObject = (RodObject)collidingObject;
                     // Below MaxEnergy the player uses the rod; at full energy only the rod's
                     // StepOnRod runs.
                     if (player.EnergyLevel < player.MaxEnergy)
@@ -141,7 +141,7 @@ public class GridManager : Singleton<GridManager>
                         rodObject.StepOnRod();
                 }
                 else
-                    HandlePlayerToFeedingCollision(player, ((StaticObject)collidingObject));
+                    HandlePlayerToFeedingCollision(player, (StaticObject)collidingObject);
             }
         }
 
@@ -155,9 +155,9 @@ public class GridManager : Singleton<GridManager>
                 HandlePlayerToTitanCollision((PlayerObject)collidingObject, titanObject);
             if (collidingObject is StaticObject)
             {
-                if (((StaticObject)collidingObject) is RodObject)
+                if (collidingObject is RodObject)
                 {
-                    RodObject rodObject = ((StaticObject)collidingObject) as RodObject;
+                    RodObject rodObject = (RodObject)collidingObject;
                     // An enemy is sent back from a rod.
                     titanObject.SetToPushBack();
                     rodObject.StepOnRod();
