@@ -142,7 +142,7 @@ public class EnemyObject : TitanObject
         RequestingMove = false;
         base.HandleMove();
         if (Direction == MoveDirection.Left)
-            _visuals.flipX = this;
+            _visuals.flipX = true;
         else if (Direction == MoveDirection.Right)
             _visuals.flipX = false;
     }
