@@ -126,7 +126,7 @@ public class EnemyObject : TitanObject
             return;
         }
         // if the next grid position is a titan and your size is less than the next titan
-        if ((nextThingToCheck is EnemyObject && ((EnemyObject)nextThingToCheck).Size < 4 && Size < 4))
+        if ((nextThingToCheck is EnemyObject && ((EnemyObject)nextThingToCheck).Size < TITAN_GOD_LEVEL && Size < TITAN_GOD_LEVEL))
         {
             // Two creatures both below size 4 don't walk into each other; if either is 4 or more,
             // the step is allowed.
