@@ -76,7 +76,8 @@ public class MovableObject : GridObject
 
         // Clears the old cell only if it still points to this object, so another occupant placed
         // there is kept.
-        GridManager.Instance.Grid[PosX, PosY] = GridManager.Instance.Grid[PosX, PosY] == this ? null : GridManager.Instance.Grid[PosX, PosY];
+        if (GridManager.Instance.Grid[PosX, PosY] == this)
+            GridManager.Instance.Grid[PosX, PosY] = null;
         PosX = x;
         PosY = y;
         GridManager.Instance.Grid[PosX, PosY] = this;
